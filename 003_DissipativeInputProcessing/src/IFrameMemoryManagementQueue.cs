@@ -1,0 +1,17 @@
+namespace DissipativeInputProcessing
+{
+    interface IFrameMemoryManagementQueue
+    {
+        /// <summary>
+        /// Takes one sample frame, whose image size is used for every frame.
+        /// </summary>
+        void Initialize(IFrame frames);
+
+        void PickFrame(IFrame frame);
+
+        /// <summary>
+        /// Максимально допустимый объём памяти в байтах.
+        /// </summary>
+        int MaxAllowableSpace { get; set; }
+    }
+}
