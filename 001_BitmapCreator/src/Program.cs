@@ -15,7 +15,7 @@ namespace BitmapCreator
             // Closing the stream closes the file handle before the save; the bitmap result stays
             // usable.
             input.Close();
-            result.Bitmap.Save("bitmap.bmp");
+            result.Bitmap.Save("bitmap.bmp", System.Drawing.Imaging.ImageFormat.Bmp);
 
         }
     }
