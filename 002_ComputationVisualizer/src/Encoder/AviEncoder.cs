@@ -24,6 +24,7 @@ namespace ComputationVisualizer.Encoder
             int rowSize = (width * 3 + 3) / 4 * 4;
             int frameSize = rowSize * height;
             int moviSize = 4 + frameCount * (8 + frameSize);
+            // The header list 'hdrl' is 200 bytes: its own 12, avih 64, and 'strl' 124 (strh 64, strf 48).
 
             using (BinaryWriter writer = new BinaryWriter(File.Create(fileName)))
             {
