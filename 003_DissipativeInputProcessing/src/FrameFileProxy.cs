@@ -42,7 +42,7 @@ namespace DissipativeInputProcessing
             {
                 Bitmap image = GetTarget().Image;
                 // Source data is dropped once the image exists, to save memory. The min/max
-                // getters detect this and reload the file.
+                // getters and Update detect this and reload the file.
                 GetTarget().SourceData = null; //удаляет данные.
                 return image;
             }
@@ -83,11 +83,19 @@ namespace DissipativeInputProcessing
 
         public void Update()
         {
+            if (_target.SourceData == null)
+            {
+                _targetUpToDate = false;
+            }
             GetTarget().Update();
         }
 
         public void Update(bool instantly)
         {
+            if (_target.SourceData == null)
+            {
+                _targetUpToDate = false;
+            }
             GetTarget().Update(instantly);
         }
 
