@@ -76,6 +76,25 @@ namespace Tests
         }
 
         [Fact]
+        public void FolderFrameRebuildsAfterUpdateAndKeepsAnAssignedImage()
+        {
+            using (TempFolder folder = new TempFolder())
+            {
+                IFrame frame = CreateFolderPool(folder).Frames.Single(f => f.Description == "a.txt");
+                Assert.Equal(Color.Black.ToArgb(), frame.Image.GetPixel(0, 0).ToArgb());
+
+                frame.Update();
+                Assert.Equal(Color.White.ToArgb(), frame.Image.GetPixel(1, 0).ToArgb());
+                frame.Update(true);
+                Assert.Equal(Color.White.ToArgb(), frame.Image.GetPixel(1, 0).ToArgb());
+
+                Bitmap assigned = new Bitmap(2, 1);
+                frame.Image = assigned;
+                Assert.Same(assigned, frame.Image);
+            }
+        }
+
+        [Fact]
         public void BigFilePoolNamesFramesInOrder()
         {
             using (TempFolder folder = new TempFolder())
@@ -84,6 +103,21 @@ namespace Tests
 
                 Assert.Equal(new[] { "frame1", "frame2" }, pool.Frames.Select(frame => frame.Description));
                 Assert.Equal(Color.White.ToArgb(), pool.GetFrame(1).Image.GetPixel(0, 0).ToArgb());
+            }
+        }
+
+        [Fact]
+        public void FrameKeepsItsRangeAfterItsDataIsDropped()
+        {
+            using (TempFolder folder = new TempFolder())
+            {
+                IFramePool pool = FramePoolFactory.Instance.CreateFramePool(new FileInfo(folder.Write("big.txt", "1 1 2\n3 7\n")));
+                pool.CommonPalette = pool.CreateCommonPalette();
+                IFrame frame = pool.GetFrame(0);
+
+                frame.SourceData = null;
+                Assert.Equal(3, frame.MinSourceValue);
+                Assert.Equal(7, frame.MaxSourceValue);
             }
         }
 

@@ -106,9 +106,9 @@ namespace DissipativeInputProcessing
             set
             {
                 _image = value;
-                // Setting the image marks it stale, so the next get rebuilds it from SourceData
-                // and overwrites the assigned value.
-                _updated = true;
+                // An assigned image is kept; assigning null marks it stale, so the next get
+                // rebuilds it from SourceData.
+                _updated = value == null;
             }
         }
 
@@ -223,6 +223,7 @@ namespace DissipativeInputProcessing
             }
             _minSource = min;
             _maxSource = max;
+            _sourceDataUpdated = false;
         }
 
         public void ReleaseResources()
