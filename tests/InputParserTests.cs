@@ -27,6 +27,14 @@ namespace Tests
         }
 
         [Fact]
+        public void EqualValuesTakeTheStartColour()
+        {
+            BitmapResult result = InputParser.Instance.ParseToBitmap(new float[2, 1], Color.Red, Color.White);
+
+            Assert.Equal(Color.Red.ToArgb(), result.Bitmap.GetPixel(1, 0).ToArgb());
+        }
+
+        [Fact]
         public void ParseOneBigFileReadsOneFramePerLine()
         {
             using (TempFolder folder = new TempFolder())

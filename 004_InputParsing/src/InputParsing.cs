@@ -46,10 +46,10 @@ namespace InputParsing
         private unsafe BitmapResult FillBitmap(float[,] numbers, float min, float max, Color minColor, Color maxColor)
         {
             // Gradient step per unit of value. For example, black to white over 0..10 gives 25.5
-            // per unit, so 4 becomes 102.
-            float redVal = (maxColor.R - minColor.R) / (max - min);
-            float greenVal = (maxColor.G - minColor.G) / (max - min);
-            float blueVal = (maxColor.B - minColor.B) / (max - min);
+            // per unit, so 4 becomes 102. When all values are equal the step is 0: minColor.
+            float redVal = max > min ? (maxColor.R - minColor.R) / (max - min) : 0;
+            float greenVal = max > min ? (maxColor.G - minColor.G) / (max - min) : 0;
+            float blueVal = max > min ? (maxColor.B - minColor.B) / (max - min) : 0;
             
             Bitmap image = new Bitmap(numbers.GetLength(0), numbers.GetLength(1), PixelFormat.Format24bppRgb);
             BitmapData imgdata = image.LockBits(new Rectangle(new Point(0, 0), image.Size), ImageLockMode.ReadWrite, PixelFormat.Format24bppRgb);
