@@ -327,7 +327,14 @@ namespace ComputationVisualizer
                             loadingLabel.Content = "Экспорт видео...";
                         });
                     
-                    expWindow.Export();
+                    try
+                    {
+                        expWindow.Export();
+                    }
+                    catch (Exception exc)
+                    {
+                        MessageBox.Show(exc.Message + '\n' + exc.Source);
+                    }
 
                     this.Dispatcher.Invoke(DispatcherPriority.Background, (Action)delegate()
                         {
