@@ -82,6 +82,7 @@ namespace RandomInputGenerator
                     file.Write('\t');
                     file.Write(x);
                     file.Write("\r\n");
+                    column = 0;
                     for (int j = 0; j < x; j++)
                     {
                         for (int k = 0; k < y; k++)
