@@ -59,9 +59,9 @@ namespace DissipativeInputProcessing
             if (Frames.Count > 0)
             {
                 // Sets the budget on the queue before Initialize, which reads it when computing
-                // frames per budget. With the default 512 MB this is 536870912 bytes; above 2047
-                // MB the int product overflows.
-                MaxAllocatableBytes = Megabyte * megabytesForImages;
+                // frames per budget. With the default 512 MB this is 536870912 bytes; from 2048
+                // MB on it is held at int.MaxValue.
+                MaxAllocatableBytes = (int)Math.Min((long)Megabyte * megabytesForImages, int.MaxValue);
                 // The first frame is rendered to measure the per-frame size, so every file is
                 // assumed to have the same dimensions.
                 _queue.Initialize(Frames[0]);
