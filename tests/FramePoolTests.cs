@@ -31,13 +31,12 @@ namespace Tests
                     IFrame first = pool.GetFrame(0);
                     IFrame second = pool.GetFrame(1);
                     Assert.Equal(Color.White.ToArgb(), second.Image.GetPixel(1, 0).ToArgb());
-                    // IsUpToDate true means the picture is rebuilt on the next access.
-                    Assert.True(first.IsUpToDate);
-                    Assert.False(second.IsUpToDate);
+                    Assert.True(first.IsOutdated);
+                    Assert.False(second.IsOutdated);
 
                     Assert.Equal(Color.Black.ToArgb(), pool.GetFrame(0).Image.GetPixel(0, 0).ToArgb());
-                    Assert.False(first.IsUpToDate);
-                    Assert.True(second.IsUpToDate);
+                    Assert.False(first.IsOutdated);
+                    Assert.True(second.IsOutdated);
                 }
             }
             finally

@@ -61,15 +61,14 @@ namespace DissipativeInputProcessing
                 _image = parser.ParseToBitmap(SourceData,
                     _palette.MinColor, _palette.MaxColor, Palette.MinValue, Palette.MaxValue).Bitmap;
             }
-            // Despite its name, _updated being true means the image must be rebuilt; here it is
-            // cleared because a fresh image now exists.
-            _updated = false;
+            // A fresh image now exists, so no rebuild is pending.
+            _imageOutdated = false;
         }
 
         /// <summary>
         /// Указывает актуально изображение или нет.
         /// </summary>
-        private bool _updated = true;
+        private bool _imageOutdated = true;
 
         /// <summary>
         /// Указывает, обновлены ли данные.
@@ -97,7 +96,7 @@ namespace DissipativeInputProcessing
         {
             get
             {
-                if (_updated)
+                if (_imageOutdated)
                 {
                     CreateImage();
                 }
@@ -108,7 +107,7 @@ namespace DissipativeInputProcessing
                 _image = value;
                 // An assigned image is kept; assigning null marks it stale, so the next get
                 // rebuilds it from SourceData.
-                _updated = value == null;
+                _imageOutdated = value == null;
             }
         }
 
@@ -127,17 +126,17 @@ namespace DissipativeInputProcessing
                 if (_palette != value)
                 {
                     _palette = value;
-                    _updated = true;
+                    _imageOutdated = true;
                 }
             }
         }
 
         /// <summary>
-        /// Returns true when a rebuild is pending, the opposite of what the name suggests.
+        /// Returns true when a rebuild is pending.
         /// </summary>
-        public bool IsUpToDate
+        public bool IsOutdated
         {
-            get { return _updated; }
+            get { return _imageOutdated; }
         }
 
         public float[,] SourceData
@@ -153,7 +152,7 @@ namespace DissipativeInputProcessing
                 // data after rendering.
                 if (_sourceData != null)
                 {
-                    _updated = true;
+                    _imageOutdated = true;
                     _sourceDataUpdated = true;
                 }
             }
@@ -161,7 +160,7 @@ namespace DissipativeInputProcessing
 
         public void Update()
         {
-            _updated = true;
+            _imageOutdated = true;
         }
 
         public void Update(bool instantly)
@@ -172,7 +171,7 @@ namespace DissipativeInputProcessing
             }
             else
             {
-                _updated = true;
+                _imageOutdated = true;
             }
         }
 
@@ -230,7 +229,7 @@ namespace DissipativeInputProcessing
         {
             // The source data is kept, so the image can be rebuilt without a reload.
             _image = null;
-            _updated = true;
+            _imageOutdated = true;
         }
     }
 }

@@ -107,11 +107,11 @@ namespace DissipativeInputProcessing
             }
         }
 
-        public bool IsUpToDate
+        public bool IsOutdated
         {
             get
             {
-                return _target.IsUpToDate;
+                return _target.IsOutdated;
             }
         }
 

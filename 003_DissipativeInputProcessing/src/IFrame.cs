@@ -39,7 +39,7 @@ namespace DissipativeInputProcessing
         /// <summary>
         /// True means the image will be rebuilt on the next access.
         /// </summary>
-        bool IsUpToDate { get; }
+        bool IsOutdated { get; }
 
         /// <summary>
         /// Минимальное значение.
