@@ -88,8 +88,8 @@ namespace InputParsing
 
         /// <summary>
         /// The first header value becomes the second array dimension and varies fastest in the
-        /// value list. For header "2 3" the array is [3,2], and element [y,x] is read from index
-        /// y*2+x.
+        /// value list. For header "2 3" the array is [3,2], and element [x,y] is read from index
+        /// x*2+y.
         /// </summary>
         private float[,] GetFloatsFromFile(StreamReader reader)
         {
@@ -105,17 +105,17 @@ namespace InputParsing
                 throw new InvalidDataException("The grid size does not match the number of values in the input.");
             }
             float[,] numbers = new float[width, height];
-            for (int y = 0; y < width; y++)
+            for (int x = 0; x < width; x++)
             {
-                for (int x = 0; x < height; x++)
+                for (int y = 0; y < height; y++)
                 {
                     // Negative inputs are stored as their absolute values.
-                    float value = float.Parse(strings[y * height + x], _numberFormat);
+                    float value = float.Parse(strings[x * height + y], _numberFormat);
                     if (value < 0)
                     {
                         value = -value;
                     }
-                    numbers[y, x] = value;
+                    numbers[x, y] = value;
                 }
             }
             return numbers;
@@ -176,8 +176,7 @@ namespace InputParsing
 
         public float[,] ParseToMatrix(StreamReader reader)
         {
-            float[,] numbers = GetFloatsFromFile(reader);
-            return numbers;
+            return GetFloatsFromFile(reader);
         }
 
         /// <summary>
@@ -207,9 +206,9 @@ namespace InputParsing
                     }
                     float[,] numbers = new float[width, height];
                     int lastIndex = 0;
-                    for (int y = 0; y < width; y++)
+                    for (int x = 0; x < width; x++)
                     {
-                        for (int x = 0; x < height; x++)
+                        for (int y = 0; y < height; y++)
                         {
                             // Values must be separated by exactly one space. Any other spacing
                             // yields an empty or malformed substring that float.Parse rejects.
@@ -223,7 +222,7 @@ namespace InputParsing
                             {
                                 value = -value;
                             }
-                            numbers[y, x] = value;
+                            numbers[x, y] = value;
                             lastIndex = next + 1;
                         }
                     }
