@@ -107,9 +107,8 @@ namespace DissipativeInputProcessing
 
         private void ProcessPriorities(IFrame selected)
         {
-            // Marks the frame as most recently viewed, which may release the least recent one. The
-            // cast requires that every frame here is a FrameFileProxy.
-            _queue.PickFrame((FrameFileProxy)selected);
+            // Marks the frame as most recently viewed, which may release the least recent one.
+            _queue.PickFrame(selected);
         }
 
         /// <summary>

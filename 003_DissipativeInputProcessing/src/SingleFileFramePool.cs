@@ -31,8 +31,7 @@ namespace DissipativeInputProcessing
             Frames = new List<IFrame>();
             int count = 1;
             // Frames are numbered from 1 in parse order, for example "frame1", "frame2".
-            foreach (float[,] source in (from object o in _parser.ParseOneBigFile(fileInfo.FullName)
-                                         select o))
+            foreach (float[,] source in _parser.ParseOneBigFile(fileInfo.FullName))
             {
                 Frames.Add(new Frame(source, "frame" + count++));
             }
