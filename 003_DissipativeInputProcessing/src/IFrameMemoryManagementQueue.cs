@@ -5,7 +5,7 @@ namespace DissipativeInputProcessing
         /// <summary>
         /// Takes one sample frame, whose image size is used for every frame.
         /// </summary>
-        void Initialize(IFrame frames);
+        void Initialize(IFrame frameExample);
 
         void PickFrame(IFrame frame);
 

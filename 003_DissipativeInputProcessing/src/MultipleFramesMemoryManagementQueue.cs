@@ -32,7 +32,7 @@ namespace DissipativeInputProcessing
         {
             Size size = exampleFrame.Image.Size;
             // Assumes 3 bytes per pixel; for example 640x480 gives 921600 bytes.
-            int allocatable = size.Height * exampleFrame.Image.Size.Width * 3; //RGB 
+            int allocatable = size.Height * size.Width * 3; //RGB 
             // The budget is raised to at least one frame, so maxFramesAllocated is never zero.
             if (MaxAllowableSpace < allocatable)
                 MaxAllowableSpace = allocatable;
