@@ -49,9 +49,10 @@ namespace ComputationVisualizer
         }
 
         /// <summary>
-        /// Only hides the image; the converted source is kept and replaced on the next show.
+        /// Shows the description instead of the image; the converted source is kept and replaced on
+        /// the next show.
         /// </summary>
-        public void SetFrameImage()
+        public void ShowDescription()
         {
             textBlock.Visibility = Visibility.Visible;
             imageBox.Visibility = Visibility.Collapsed;
@@ -59,7 +60,7 @@ namespace ComputationVisualizer
 
         protected override void OnLostFocus(RoutedEventArgs e)
         {
-            SetFrameImage();
+            ShowDescription();
             base.OnLostFocus(e);
         }
 

@@ -208,7 +208,7 @@ namespace ComputationVisualizer
             Action<IFrame> addFunc = delegate(IFrame frame)
             {
 
-                FrameItem FIC = new FrameItem
+                FrameItem frameItem = new FrameItem
                 {
                     Frame = frame
                 };
@@ -220,9 +220,9 @@ namespace ComputationVisualizer
                 };
                 item.Unselected += delegate(object sender, RoutedEventArgs e)
                 {
-                    ((FrameItem)item.Content).SetFrameImage();
+                    ((FrameItem)item.Content).ShowDescription();
                 };
-                item.Content = FIC;
+                item.Content = frameItem;
                 framesListView.Items.Add(item);
             };
 
